@@ -74,7 +74,7 @@ namespace ECDLL
                     {
          
                         AddDelegate_args add = (AddDelegate_args)Marshal.GetDelegateForFunctionPointer(p, typeof(AddDelegate_args));
-                        var result = add(args_4);
+                        var result = add(args_4.ToArray());
                         write(result.ToString());
                     }
                     else
@@ -178,6 +178,6 @@ namespace ECDLL
 
 
         delegate int AddDelegate();
-        delegate int AddDelegate_args(params object[] args);
+        delegate int AddDelegate_args(params string[] args);
     }
 }
