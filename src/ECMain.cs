@@ -146,13 +146,14 @@ namespace ECDLL
                 // it must take exactly one string-array parameter.
                 var result= addNumbersMethod.Invoke(instance, new object[] { args_4.ToArray() });
 
-                 write(result.ToString());
+                 write(Convert.ToString(result));
             }
             catch (Exception ex)
             {
                 // Failures in loading, construction or invocation all surface as the exception
-                // message, encoded like a normal result.
-                write(ex.Message);
+                // message (a throwing constructor or method gives its own, not the reflection wrapper's),
+                // encoded like a normal result.
+                write(ex is TargetInvocationException ? ex.InnerException.Message : ex.Message);
             }
 
 

@@ -28,7 +28,7 @@ check "managed method" "你好 a, b c (2)" bin/Sample.dll Sample.Greeter Greet a
 check "library not loaded" "无法加载 DLL: bin/none.so" bin/none.so - answer
 check "type not found" "'Sample.None' 没有在路径: bin/Sample.dll 找到这个类库" bin/Sample.dll Sample.None Greet
 check "method not found" "方法 'None'没有在类 'Sample.Greeter' 里面" bin/Sample.dll Sample.Greeter None
-check "method throws" "Exception has been thrown by the target of an invocation." bin/Sample.dll Sample.Greeter Fail
+check "method throws" "fail" bin/Sample.dll Sample.Greeter Fail
 
 echo "$passed passed, $failed failed"
 [ "$failed" -eq 0 ]
