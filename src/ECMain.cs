@@ -33,21 +33,20 @@ namespace ECDLL
         static void CallE(string[] args)
         {
 
-            // At least three arguments are required; type_2 is used only by the managed fallback
+            // At least three arguments are required; args[1] is used only by the managed fallback
             // in CallCSharp.
-            string path_1 = args[0];
-            string type_2 = args[1];
-            string func_3 = args[2];
+            string path = args[0];
+            string func_name = args[2];
 
 
-            IntPtr h = LoadLibrary(path_1);
+            IntPtr h = LoadLibrary(path);
             if (h == IntPtr.Zero)
             {
-                write("无法加载 DLL: " + path_1);
+                write("无法加载 DLL: " + path);
             }
             else
             {
-                IntPtr p = GetProcAddress(h, func_3);
+                IntPtr p = GetProcAddress(h, func_name);
                 if (p == IntPtr.Zero)
                 {
                     
@@ -61,20 +60,20 @@ namespace ECDLL
                 else
                 {
 
-                    List<string> args_4= new List<string>();  
+                    List<string> call_args= new List<string>();  
                     for (int i = 3; i < args.Length; i++)
                     { 
-                        args_4.Add(args[i].ToString());
+                        call_args.Add(args[i].ToString());
                         
                     }
 
                     // The delegate shape depends on whether extra arguments were given; either way
                     // the export's return is read as an int.
-                    if (args_4.Count > 0)
+                    if (call_args.Count > 0)
                     {
          
                         AddDelegate_args add = (AddDelegate_args)Marshal.GetDelegateForFunctionPointer(p, typeof(AddDelegate_args));
-                        var result = add(args_4.ToArray());
+                        var result = add(call_args.ToArray());
                         write(result.ToString());
                     }
                     else
@@ -134,17 +133,17 @@ namespace ECDLL
 
 
 
-                List<string> args_4 = new List<string>();
+                List<string> call_args = new List<string>();
                 for (int i = 3; i < args.Length; i++)
                 {
-                    args_4.Add(args[i].ToString());
+                    call_args.Add(args[i].ToString());
 
                 }
 
 
                 // The method receives a single string[] holding every argument after the third, so
                 // it must take exactly one string-array parameter.
-                var result= addNumbersMethod.Invoke(instance, new object[] { args_4.ToArray() });
+                var result= addNumbersMethod.Invoke(instance, new object[] { call_args.ToArray() });
 
                  write(Convert.ToString(result));
             }
