@@ -63,7 +63,7 @@ namespace ECDLL
                     List<string> call_args= new List<string>();  
                     for (int i = 3; i < args.Length; i++)
                     { 
-                        call_args.Add(args[i].ToString());
+                        call_args.Add(args[i]);
                         
                     }
 
@@ -136,7 +136,7 @@ namespace ECDLL
                 List<string> call_args = new List<string>();
                 for (int i = 3; i < args.Length; i++)
                 {
-                    call_args.Add(args[i].ToString());
+                    call_args.Add(args[i]);
 
                 }
 
